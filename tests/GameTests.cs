@@ -107,6 +107,16 @@ public class GameTests
     }
 
     [Fact]
+    public void WhirlpoolTurnsAtRotSpeedWhileTheBubblePopDoesNot()
+    {
+        // -20 degrees after 0.2 s
+        Load("Game", "enter FishL Reset", "wait 0.2");
+        Assert.InRange(GameObject.Find("Whirlpool(Clone)").transform.eulerAngles.z, 339f, 341f);
+        Play("enter Bubble Net", "wait 0.02");
+        Assert.Equal(0, GameObject.Find("BubblePop(Clone)").transform.eulerAngles.z);
+    }
+
+    [Fact]
     public void BubbleFloatsStillAtItsStartUntilTheFirstVolley()
     {
         Load("Game", "wait 2");
