@@ -39,7 +39,8 @@ namespace UnityEngine
         {
             Time.time = ++frame * Time.deltaTime;
 
-            var behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
+            var components = objects.SelectMany(o => o.components).ToArray();
+            var behaviours = components.OfType<MonoBehaviour>().ToArray();
             foreach (var behaviour in behaviours.Where(b => !b.started))
             {
                 behaviour.started = true;
@@ -49,7 +50,7 @@ namespace UnityEngine
             {
                 behaviour.Call("FixedUpdate");
             }
-            foreach (var rb in objects.SelectMany(o => o.components).OfType<Rigidbody2D>())
+            foreach (var rb in components.OfType<Rigidbody2D>())
             {
                 var constantForce = rb.GetComponent<ConstantForce2D>();
                 if (constantForce != null && constantForce.enabled)
