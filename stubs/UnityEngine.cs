@@ -96,7 +96,7 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent)
         {
             var clone = new GameObject(original.name + "(Clone)") { tag = original.tag };
-            foreach (var component in original.components.Skip(1))
+            foreach (var component in original.components.Where(c => c is not Transform))
             {
                 var copy = (Component)component.MemberwiseClone();
                 copy.gameObject = clone;
