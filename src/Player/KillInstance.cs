@@ -21,7 +21,7 @@ public class KillInstance : MonoBehaviour
         if (isBubblePop) {
             return;
         }
-        transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z + -rotSpeed  * Time.deltaTime);
+        transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z - rotSpeed * Time.deltaTime);
     }
 
     private IEnumerator KillMe() {
