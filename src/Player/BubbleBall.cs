@@ -140,7 +140,7 @@ public class BubbleBall : MonoBehaviour
 
             //Fire off SFX, Serve=false to trigger appropriate fish AI, sets gravity scale back to gravity
             audioSource.Play();
-            rb.gravityScale = 1;
+            rb.gravityScale = gravScale;
             serve = false;
         }
 
